@@ -10,6 +10,7 @@ using FenriTro.Map;
 using FenriTro.Actors;
 using FenriTro.Menu;
 using FenriTro.userInterface;
+using FenriTro.Game;
 
 namespace FenriTro
 {

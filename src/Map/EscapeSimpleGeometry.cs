@@ -101,7 +101,7 @@ namespace FenriTro.Map
         /// result is the ray parameter at the hit, so it equals world distance only when
         /// ray.Direction has unit length.
         /// </summary>
-        private static void RayIntersectsTriangle(ref Ray ray, ref Vector3 vertex1, ref Vector3 vertex2, ref Vector3 vertex3, out float? result)
+        public static void RayIntersectsTriangle(ref Ray ray, ref Vector3 vertex1, ref Vector3 vertex2, ref Vector3 vertex3, out float? result)
         {
             Vector3 edge1, edge2;
             Vector3.Subtract(ref vertex2, ref vertex1, out edge1);
