@@ -202,12 +202,12 @@ namespace FenriTro
 
             level.pillsModel = Content.Load<Model>(@"Levels/Level 2/pills");
             level.readPills();
-            level.pillModel = Content.Load<Model>(@"characters/Pill/battery1");
+            level.pillModel = Content.Load<Model>(@"characters/pill/battery1");
 
             level.forcefieldsModel = Content.Load<Model>(@"Levels/LevelGraphics/_Level2_forcefields");
             level.readforcefields();
 
-            level.ReadDoorPads("Content/Levels/level 2/doorpads.txt");
+            level.ReadDoorPads("Content/Levels/Level 2/doorpads.txt");
 
 
             level.glass = Content.Load<Model>(@"Levels/LevelGraphics/_Level2_GLASS");
@@ -242,12 +242,12 @@ namespace FenriTro
             level.playerSpawnAndExit = Content.Load<Model>(@"Levels/Level 3/playerspawn");
             level.readPlayerSpawnAndExit();
 
-            currentLevel.pillsModel = Content.Load<Model>(@"Levels/Level 3/pills");
-            currentLevel.readPills();
+            level.pillsModel = Content.Load<Model>(@"Levels/Level 3/pills");
+            level.readPills();
 
-            level.ReadDoorPads("Content/Levels/level 3/doorpads.txt");
+            level.ReadDoorPads("Content/Levels/Level 3/doorpads.txt");
 
-            level.pillModel = Content.Load<Model>(@"characters/Pill/battery1");
+            level.pillModel = Content.Load<Model>(@"characters/pill/battery1");
 
             level.forcefieldsModel = Content.Load<Model>(@"Levels/LevelGraphics/_Level3_forcefields");
             level.readforcefields();
@@ -277,12 +277,12 @@ namespace FenriTro
             level.playerSpawnAndExit = Content.Load<Model>(@"Levels/Level 4/playerspawn");
             level.readPlayerSpawnAndExit();
 
-            currentLevel.pillsModel = Content.Load<Model>(@"Levels/Level 4/pills");
-            currentLevel.readPills();
+            level.pillsModel = Content.Load<Model>(@"Levels/Level 4/pills");
+            level.readPills();
 
-            level.ReadDoorPads("Content/Levels/level 4/doorpads.txt");
+            level.ReadDoorPads("Content/Levels/Level 4/doorpads.txt");
 
-            level.pillModel = Content.Load<Model>(@"characters/Pill/battery1");
+            level.pillModel = Content.Load<Model>(@"characters/pill/battery1");
 
             level.forcefieldsModel = Content.Load<Model>(@"Levels/LevelGraphics/_Level4_FORCEFIELDS");
             level.readforcefields();
@@ -314,12 +314,12 @@ namespace FenriTro
             level.playerSpawnAndExit = Content.Load<Model>(@"Levels/Level 5/playerspawn");
             level.readPlayerSpawnAndExit();
 
-            currentLevel.pillsModel = Content.Load<Model>(@"Levels/Level 5/pills");
-            currentLevel.readPills();
+            level.pillsModel = Content.Load<Model>(@"Levels/Level 5/pills");
+            level.readPills();
 
-            level.ReadDoorPads("Content/Levels/level 5/doorpads.txt");
+            level.ReadDoorPads("Content/Levels/Level 5/doorpads.txt");
 
-            level.pillModel = Content.Load<Model>(@"characters/Pill/battery1");
+            level.pillModel = Content.Load<Model>(@"characters/pill/battery1");
 
             level.forcefieldsModel = Content.Load<Model>(@"Levels/LevelGraphics/_Level5_FORCEFIELDS");
             level.readforcefields();
@@ -352,12 +352,12 @@ namespace FenriTro
             level.playerSpawnAndExit = Content.Load<Model>(@"Levels/Level 6/playerspawn");
             level.readPlayerSpawnAndExit();
 
-            currentLevel.pillsModel = Content.Load<Model>(@"Levels/Level 6/pills");
-            currentLevel.readPills();
+            level.pillsModel = Content.Load<Model>(@"Levels/Level 6/pills");
+            level.readPills();
 
-            level.ReadDoorPads("Content/Levels/level 6/doorpads.txt");
+            level.ReadDoorPads("Content/Levels/Level 6/doorpads.txt");
 
-            level.pillModel = Content.Load<Model>(@"characters/Pill/battery1");
+            level.pillModel = Content.Load<Model>(@"characters/pill/battery1");
 
             level.forcefieldsModel = Content.Load<Model>(@"Levels/LevelGraphics/_Level6_FORCEFIELDS");
             level.readforcefields();
@@ -367,7 +367,7 @@ namespace FenriTro
             level.scriptManager = new FenriTro.Script.EscapeEngineScriptManager(this);
             level.sciptEventsModel = Content.Load<Model>(@"Levels/Level 6/scriptevents");
             level.readScriptEvents();
-            currentLevel.scriptManager.AddScript("Content/Levels/Level 6/scripts/startscript.txt", FenriTro.Script.EscapeEngineScript.scriptStartType.Immediate);
+            level.scriptManager.AddScript("Content/Levels/Level 6/scripts/startscript.txt", FenriTro.Script.EscapeEngineScript.scriptStartType.Immediate);
             level.SetupButtonHelpers();
 
             level.skybox = new SkyBox.EscapeSkybox(this);
@@ -389,12 +389,12 @@ namespace FenriTro
             level.playerSpawnAndExit = Content.Load<Model>(@"Levels/Level 7/playerspawn");
             level.readPlayerSpawnAndExit();
 
-            currentLevel.pillsModel = Content.Load<Model>(@"Levels/Level 7/pills");
-            currentLevel.readPills();
+            level.pillsModel = Content.Load<Model>(@"Levels/Level 7/pills");
+            level.readPills();
 
-            level.ReadDoorPads("Content/Levels/level 7/doorpads.txt");
+            level.ReadDoorPads("Content/Levels/Level 7/doorpads.txt");
 
-            level.pillModel = Content.Load<Model>(@"characters/Pill/battery1");
+            level.pillModel = Content.Load<Model>(@"characters/pill/battery1");
 
             level.forcefieldsModel = Content.Load<Model>(@"Levels/LevelGraphics/_Level7_FORCEFIELDS");
             level.readforcefields();
@@ -425,12 +425,12 @@ namespace FenriTro
             level.playerSpawnAndExit = Content.Load<Model>(@"Levels/Level 8/playerspawn");
             level.readPlayerSpawnAndExit();
 
-            currentLevel.pillsModel = Content.Load<Model>(@"Levels/Level 8/pills");
-            currentLevel.readPills();
+            level.pillsModel = Content.Load<Model>(@"Levels/Level 8/pills");
+            level.readPills();
 
-            level.ReadDoorPads("Content/Levels/level 8/doorpads.txt");
+            level.ReadDoorPads("Content/Levels/Level 8/doorpads.txt");
 
-            level.pillModel = Content.Load<Model>(@"characters/Pill/battery1");
+            level.pillModel = Content.Load<Model>(@"characters/pill/battery1");
 
             level.forcefieldsModel = Content.Load<Model>(@"Levels/LevelGraphics/_Level8_FORCEFIELDS");
             level.readforcefields();
@@ -461,12 +461,12 @@ namespace FenriTro
             level.playerSpawnAndExit = Content.Load<Model>(@"Levels/Level 9/playerspawn");
             level.readPlayerSpawnAndExit();
 
-            currentLevel.pillsModel = Content.Load<Model>(@"Levels/Level 9/pills");
-            currentLevel.readPills();
+            level.pillsModel = Content.Load<Model>(@"Levels/Level 9/pills");
+            level.readPills();
 
-            level.ReadDoorPads("Content/Levels/level 9/doorpads.txt");
+            level.ReadDoorPads("Content/Levels/Level 9/doorpads.txt");
 
-            level.pillModel = Content.Load<Model>(@"characters/Pill/battery1");
+            level.pillModel = Content.Load<Model>(@"characters/pill/battery1");
 
             level.forcefieldsModel = Content.Load<Model>(@"Levels/LevelGraphics/_Level9_FORCEFIELDS");
             level.readforcefields();
@@ -497,12 +497,12 @@ namespace FenriTro
             level.playerSpawnAndExit = Content.Load<Model>(@"Levels/Level 10/playerspawn");
             level.readPlayerSpawnAndExit();
 
-            currentLevel.pillsModel = Content.Load<Model>(@"Levels/Level 10/pills");
-            currentLevel.readPills();
+            level.pillsModel = Content.Load<Model>(@"Levels/Level 10/pills");
+            level.readPills();
 
-            level.ReadDoorPads("Content/Levels/level 10/doorpads.txt");
+            level.ReadDoorPads("Content/Levels/Level 10/doorpads.txt");
 
-            level.pillModel = Content.Load<Model>(@"characters/Pill/battery1");
+            level.pillModel = Content.Load<Model>(@"characters/pill/battery1");
 
             level.forcefieldsModel = Content.Load<Model>(@"Levels/LevelGraphics/_Level10_forcefields");
             level.readforcefields();

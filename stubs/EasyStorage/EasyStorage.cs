@@ -83,7 +83,7 @@ namespace EasyStorage
         /// </summary>
         public void PromptForDevice()
         {
-            rootFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SaveDevice");
+            rootFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "SaveDevice");
         }
 
         string GetPath(string containerName, string fileName)
