@@ -39,7 +39,6 @@ namespace FenriTro.Tests
                 try
                 {
                     Engine = new EscapeEngine();
-                    Engine.IsFixedTimeStep = false;
                     Engine.RunOneFrame();
                     IdentifiedAtStart = Engine.mainMenu.identifyControler.controlerIdentified;
                     MethodInfo run = typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
@@ -193,6 +192,10 @@ namespace FenriTro.Tests
         /// </summary>
         public void Identify()
         {
+            if (Do(e => e.mainMenu.identifyControler.controlerIdentified))
+            {
+                return;
+            }
             Pad("hold start");
             TickUntil(e => e.mainMenu.identifyControler.controlerIdentified);
             Pad("release start");
