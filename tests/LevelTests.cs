@@ -49,6 +49,17 @@ namespace FenriTro.Tests
             game.Do(e => script.ReadScript());
         }
 
+        /// <summary>
+        /// Runs a spawn command from a script placed at the given point; gives the newest actor.
+        /// </summary>
+        BasicActor Spawn(string command, Vector3 at)
+        {
+            EscapeEngineScript spawn = Script(command);
+            spawn.position = at;
+            Run(spawn);
+            return game.Do(e => e.actorManager.Actors.Last());
+        }
+
         [Fact]
         public void Job7_TheHeroDrivesFromTheSpawnOverTheFloorAndFires()
         {
@@ -234,19 +245,13 @@ namespace FenriTro.Tests
         public void SpawnEnemyPutsARobotWithABrainAtTheScriptOrNearIt()
         {
             game.Play(Level2);
-            EscapeEngineScript spawn = Script("spawn enemy>Byron");
-            spawn.position = new Vector3(100, 0, 600);
-            Run(spawn);
-            BasicActor robot = game.Do(e => e.actorManager.Actors.Last());
+            BasicActor robot = Spawn("spawn enemy>Byron", new Vector3(100, 0, 600));
             Assert.Equal("Byron", robot.myActorType.Name);
             Assert.Equal(new Vector3(100, 0, 600), robot.Position);
             Assert.NotNull(robot.myBrain);
 
-            EscapeEngineScript random = Script("spawn enemy randomly>Byron");
-            random.position = new Vector3(0, 0, 1500);
             int effects = game.Do(e => e.bulletManager.EscapeParticleSystems.Count);
-            Run(random);
-            Vector3 offset = game.Do(e => e.actorManager.Actors.Last().Position) - random.position;
+            Vector3 offset = Spawn("spawn enemy randomly>Byron", new Vector3(0, 0, 1500)).Position - new Vector3(0, 0, 1500);
             Assert.InRange(offset.X, -100, 99);
             Assert.InRange(offset.Z, -100, 99);
             Assert.Equal(effects + 1, game.Do(e => e.bulletManager.EscapeParticleSystems.Count));
@@ -256,10 +261,7 @@ namespace FenriTro.Tests
         public void Job9_ARobotTurnsToTheHeroFiresAndDiesFromHisShots()
         {
             game.Play(Level2);
-            EscapeEngineScript spawn = Script("spawn enemy>Byron");
-            spawn.position = new Vector3(0, 0, 600);
-            Run(spawn);
-            BasicActor robot = game.Do(e => e.actorManager.Actors.Last());
+            BasicActor robot = Spawn("spawn enemy>Byron", new Vector3(0, 0, 600));
             game.TickUntil(e => robot.myBrain.mindMode == EscapeEngineRobotAI.mindModeEnum.Attacking);
             game.TickUntil(e => e.playerActor.Health < 50);
 
