@@ -104,6 +104,10 @@ namespace EasyStorage
             }
         }
 
+        /// <summary>
+        /// Writes the file at once, so a save is on the disk when this returns, then raises
+        /// SaveCompleted.
+        /// </summary>
         public void SaveAsync(string containerName, string fileName, FileAction saveAction)
         {
             Exception error = null;
