@@ -36,6 +36,10 @@ namespace FenriTro.Game
         public List<BasicPill> pills = new List<BasicPill>();
         public List<Laser> forcefields = new List<Laser>();
         public List<doorPad> doorPads = new List<doorPad>();
+        /// <summary>
+        /// Each pad's triangles as corner triples, made once when the pads are read.
+        /// </summary>
+        Dictionary<doorPad, List<Vector3>> doorPadTriangles = new Dictionary<doorPad, List<Vector3>>();
         public List<escapeEngineEventTrigger> scriptEvents = new List<escapeEngineEventTrigger>();
 
         public SoundEffect soundForceFieldOn;
@@ -111,11 +115,16 @@ namespace FenriTro.Game
                 pad.vertexCount = mesh.vertexCount;
                 pad.indexCount = mesh.indexCount;
                 pad.verticies.AddRange(mesh.verticies);
+                List<Vector3> corners = new List<Vector3>();
                 foreach (EscapeSimpleGeometry.EscapeSimpleGeometryMesh.Triangle t in mesh.triangles)
                 {
                     pad.triangles.Add(new doorPad.Triangle(t.i1, t.i2, t.i3));
+                    corners.Add(pad.verticies[t.i1]);
+                    corners.Add(pad.verticies[t.i2]);
+                    corners.Add(pad.verticies[t.i3]);
                 }
                 doorPads.Add(pad);
+                doorPadTriangles[pad] = corners;
             }
         }
 
@@ -319,14 +328,7 @@ namespace FenriTro.Game
             {
                 if (!pad.Open)
                 {
-                    List<Vector3> padTriangles = new List<Vector3>();
-                    foreach (doorPad.Triangle t in pad.triangles)
-                    {
-                        padTriangles.Add(pad.verticies[t.i1]);
-                        padTriangles.Add(pad.verticies[t.i2]);
-                        padTriangles.Add(pad.verticies[t.i3]);
-                    }
-                    if (nearestHit(ray, padTriangles) != null)
+                    if (nearestHit(ray, doorPadTriangles[pad]) != null)
                     {
                         return false;
                     }
