@@ -637,7 +637,7 @@ namespace FenriTro
                     playerActor.currentSpeed = playerActor.maxSpeed;
                 }
 
-                if (-playerActor.currentSpeed < -playerActor.maxSpeed)
+                if (playerActor.currentSpeed < -playerActor.maxSpeed)
                 {
                     playerActor.currentSpeed = -playerActor.maxSpeed;
                 }

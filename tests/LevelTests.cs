@@ -68,6 +68,8 @@ namespace FenriTro.Tests
             Vector3 camera = game.Do(e => e.chaseCam.Position);
             Assert.True(camera.Z < -200 && camera.Y > 150);
             Assert.Equal(50, game.Do(e => e.playerActor.Health));
+            Color bar = game.Do(e => (Color)GameFixture.Field(GameFixture.Field(e, "headsUpDisplay"), "healthBarColor"));
+            Assert.Equal(new[] { 221, 100, 0 }, new int[] { bar.R, bar.G, bar.B });
 
             game.Pad("stick 0 1");
             game.TickUntil(e => e.playerActor.Position.Z > 330);
@@ -207,6 +209,10 @@ namespace FenriTro.Tests
             game.Do(e => again.bScriptActive = true);
             Run(again);
             Assert.Equal(1f, game.Do(e => e.playerActor.Direction));
+
+            EscapeEngineScript twoLines = Script("rotate plater>1", "rotate plater>2");
+            Run(twoLines);
+            Assert.True(twoLines.bScriptFinished);
         }
 
         [Fact]
@@ -262,6 +268,9 @@ namespace FenriTro.Tests
         {
             game.Play(Level2);
             BasicActor robot = Spawn("spawn enemy>Byron", new Vector3(0, 0, 600));
+            PlaceHero(new Vector3(-500, 0, 100), MathHelper.PiOver4 + 0.3f);
+            Assert.Equal(MathHelper.PiOver4, game.Do(e => e.playerActor.findAutoTargetAngle()), 3);
+            PlaceHero(Vector3.Zero, 0);
             game.TickUntil(e => robot.myBrain.mindMode == EscapeEngineRobotAI.mindModeEnum.Attacking);
             game.TickUntil(e => e.playerActor.Health < 50);
 

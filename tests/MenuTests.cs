@@ -125,6 +125,26 @@ namespace FenriTro.Tests
         }
 
         [Fact]
+        public void LevelSelectDrawsEachLockOverItsBox()
+        {
+            Color[] screen = game.Do(e =>
+            {
+                bool[] unlocked = e.mainMenu.levelSelectScreen.levelsLockedArray;
+                bool[] saved = (bool[])unlocked.Clone();
+                Array.Fill(unlocked, false);
+                e.mainMenu.levelSelectScreen.Render();
+                Array.Copy(saved, unlocked, saved.Length);
+                Color[] data = new Color[1280 * 720];
+                e.GraphicsDevice.GetBackBufferData(data);
+                return data;
+            });
+            for (int cell = 0; cell < 9; cell++)
+            {
+                Assert.Equal(new Color(160, 24, 24), screen[(210 + cell / 3 * 140) * 1280 + 210 + cell % 3 * 140]);
+            }
+        }
+
+        [Fact]
         public void LevelSelectWrapsRowsAndMovesAtMostEvery250Milliseconds()
         {
             game.Identify();

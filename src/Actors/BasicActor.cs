@@ -194,13 +194,14 @@ namespace FenriTro.Actors
                     if (distanceToTarget < 1500)
                     {
                         // The 1.57 offset turns the atan2 angle into this game's facing
-                        // convention, matching faceTarget in the AI.
-                        tmpTargetingAngle = -getAngle(ba.Position, this.Position) - 1.57f;
+                        // convention; the result is the negated facing that faceTarget in the AI
+                        // gives, so it is compared with -Direction and negated on return.
+                        tmpTargetingAngle = getAngle(ba.Position, this.Position) - 1.57f;
 
                         // Uses non-short-circuit & on two bools; the result is the same as &&.
                         if (tmpTargetingAngle < -Direction + .6f & tmpTargetingAngle > -Direction - .6f)
                         {
-                            return -tmpTargetingAngle - 1.57f;
+                            return -tmpTargetingAngle;
                         }
 
                     }

@@ -204,6 +204,7 @@ namespace FenriTro.Actors
                                 soundDefaultHit.Play();
                                 // setup particle system
                                 pSystem_AddBulletHit(bullet, bullet.currentPosition);
+                                break;
                             }
                         }
                     }
@@ -211,8 +212,8 @@ namespace FenriTro.Actors
 
             
                 // maxDistance is the distance to the precomputed wall point, so a shot that has
-                // passed that point this frame ends here.
-                if (Vector3.Distance(bullet.currentPosition, bullet.startPosition) > bullet.maxDistance)
+                // passed that point this frame, and hit no body, ends here.
+                if (!bullet.Remove && Vector3.Distance(bullet.currentPosition, bullet.startPosition) > bullet.maxDistance)
                 {
                     // The wall effect is set back along the path by 100 ms of travel. For a
                     // velocity of (0, 0, 2), it appears 200 units behind where the shot ended.

@@ -2,8 +2,9 @@
  * Holds a group of sprites spawned at one point and driven frame by frame. Callers fill
  * particleArray. Each Update then advances every particle's position, velocity, scale, rotation
  * and alpha by per-update deltas that are not scaled by elapsed time. Render draws each particle
- * whose alpha is above zero through the system's own billboard. startTime, taken from the engine's
- * game time at creation, anchors each particle's delayed start and the owner's removal check.
+ * within its life window whose alpha is above zero through the system's own billboard. startTime,
+ * taken from the engine's game time at creation, anchors each particle's delayed start and the
+ * owner's removal check.
  */
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
@@ -116,8 +117,8 @@ namespace FenriTro.Actors
         {
             foreach (Particle particle in particleArray)
             {
-                // Here, alpha alone decides whether a particle is drawn.
-                if (particle.alpha > 0)
+                // A particle is drawn inside its life window while its alpha is above zero.
+                if (particle.rendered && particle.alpha > 0)
                 {
                     simpleBillBoard.SetTexture(particle.texture);
                     // Scale is cut tenfold: a particle scale of 100 draws the 100-unit quad at

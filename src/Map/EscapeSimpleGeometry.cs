@@ -61,6 +61,7 @@ namespace FenriTro.Map
                     }
                 }
             }
+            sr.Close();
             int i = 0;
             while (i < Lines.Count)
             {

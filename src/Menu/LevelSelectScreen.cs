@@ -400,8 +400,8 @@ namespace FenriTro.Menu
 		public void Render()
 		{
 			// Draws in two batches on the shared sprite batch: the additive one brightens the
-			// background, the alpha-blended one draws the grid; it opens and closes each batch
-			// itself.
+			// background, the alpha-blended one draws the grid in call order; it opens and closes
+			// each batch itself.
 			spriteBatch.GraphicsDevice.Clear(Color.Black);
 
 			Color titleColor;
@@ -450,7 +450,7 @@ namespace FenriTro.Menu
 			spriteBatch.End();
 
 
-			spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend);
+			spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend);
 
 			int levelID;
 			// i is the column and j the row, and levelID is the cell index plus one; boxes are 128

@@ -191,6 +191,7 @@ namespace FenriTro.Menu
         {
             this.escapeEngine = escapeEngine;
             gameTime = escapeEngine.gameTime;
+            textFont = escapeEngine.Content.Load<SpriteFont>("Menu/MenuFont");
             // Starts the timer at construction so the window has a defined origin before any
             // achievement is set.
             achievementDisplayStart = gameTime.TotalGameTime.TotalMilliseconds;
@@ -216,15 +217,15 @@ namespace FenriTro.Menu
             }
             else if (gameTime.TotalGameTime.TotalMilliseconds > achievementDisplayStart + achievementFadeStart)
             {
-                if (currentAchievementOpacity > 1f)
+                if (currentAchievementOpacity > 0f)
                 {
                     currentAchievementOpacity -= achievementFadeRate * ((float)gameTime.ElapsedGameTime.TotalMilliseconds);
                 }
             }
             escapeEngine.spriteBatch.Begin();
-            // Requires textFont and activeAchievement to be set; Render does not check either.
-            escapeEngine.spriteBatch.DrawString(textFont, activeAchievement.title, new Vector2(250, 600f), Color.DarkOrange);
-            escapeEngine.spriteBatch.DrawString(textFont, activeAchievement.description, new Vector2(250, 630f), Color.White);
+            // Requires activeAchievement to be set; Render does not check it.
+            escapeEngine.spriteBatch.DrawString(textFont, activeAchievement.title, new Vector2(250, 600f), Color.DarkOrange * currentAchievementOpacity);
+            escapeEngine.spriteBatch.DrawString(textFont, activeAchievement.description, new Vector2(250, 630f), Color.White * currentAchievementOpacity);
 
             escapeEngine.spriteBatch.End();
         }

@@ -97,6 +97,7 @@ namespace FenriTro.Script
                     }
                 }
             }
+            sr.Close();
         }
         #endregion
 
@@ -125,8 +126,8 @@ namespace FenriTro.Script
                     currentLineIndex = i;
                     return;
                 }
-                //if this is the last line... done
-                if (currentLineIndex == scriptInstructions.Count - 1)
+                //if this is the last line... done (unless it was restart script, which re-arms it)
+                if (i == scriptInstructions.Count - 1 && bScriptActive)
                 {
                     bScriptFinished = true;
                 }
@@ -266,12 +267,12 @@ namespace FenriTro.Script
                     if (ff.bDisabled)
                     {
                         ff.bDisabled = false;
-                        escapeEngine.currentLevel.soundForceFieldOff.Play();
+                        escapeEngine.currentLevel.soundForceFieldOn.Play();
                     }
                     else
                     {
                         ff.bDisabled = true;
-                        escapeEngine.currentLevel.soundForceFieldOn.Play();
+                        escapeEngine.currentLevel.soundForceFieldOff.Play();
                     }
                     // The switch sound plays once for each matching field, so two fields that
                     // share a name play it twice.

@@ -37,8 +37,8 @@ namespace FenriTro.Viewer
 
 		public void reverseCamera180()
 		{
-			float angle = getAngle(currentCameraPosition, currentCameraTarget) - (float)Math.PI / 2;
-			// Same placement around the current target, at a fixed height of 150.
+			float angle = getAngle(currentCameraPosition, currentCameraTarget) + (float)Math.PI / 2;
+			// The opposite placement around the current target, at a fixed height of 150.
 			desiredCameraPosition = new Vector3(
 				currentCameraTarget.X - (float)Math.Sin(angle) * 200,
 				150,

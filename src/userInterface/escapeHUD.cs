@@ -105,14 +105,14 @@ namespace FenriTro.userInterface
             // colors change to colors based upon overusage or under usage of battery.
             if (currentPlayer.Health >= 80)
             {
-                healthBarColor = new Color(127,0,0,textAlpha);
+                healthBarColor = new Color(127,0,0,(int)(255 * textAlpha));
                 spriteBatch.DrawString(spriteFont, "Overcharged!", new Vector2(100, 40), textColor);
 
             }else if ((currentPlayer.Health <80) & (currentPlayer.Health >= 20)) {
-                healthBarColor = new Color(221, 100, 0,textAlpha);
+                healthBarColor = new Color(221, 100, 0,(int)(255 * textAlpha));
 
             }else if (currentPlayer.Health < 20){
-                healthBarColor = new Color(47,0,0,textAlpha);
+                healthBarColor = new Color(47,0,0,(int)(255 * textAlpha));
                 spriteBatch.DrawString(spriteFont, "Critical Battery", new Vector2(100, 640), textColor);
             
             }
