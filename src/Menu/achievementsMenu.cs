@@ -191,7 +191,7 @@ namespace FenriTro.Menu
         {
             this.escapeEngine = escapeEngine;
             gameTime = escapeEngine.gameTime;
-            textFont = escapeEngine.Content.Load<SpriteFont>("Menu/MenuFont");
+            textFont = escapeEngine.mainMenu.menuFont;
             // Starts the timer at construction so the window has a defined origin before any
             // achievement is set.
             achievementDisplayStart = gameTime.TotalGameTime.TotalMilliseconds;
