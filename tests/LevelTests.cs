@@ -61,7 +61,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job7_TheHeroDrivesFromTheSpawnOverTheFloorAndFires()
+        public void TheHeroDrivesFromTheSpawnOverTheFloorAndFires()
         {
             game.Play(Level4);
             Assert.InRange(Vector3.Distance(Vector3.Zero, HeroPosition()), 0, 2);
@@ -136,7 +136,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job8_XAtASwitchRunsItsScriptAndDropsTheForceField()
+        public void XAtASwitchRunsItsScriptAndDropsTheForceField()
         {
             game.Play(Level4);
             PlaceHero(new Vector3(0, 0, 700), 0);
@@ -154,7 +154,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job8_ALevelsStartScriptRunsWhenItLoads()
+        public void ALevelsStartScriptRunsWhenItLoads()
         {
             game.Play(Level2);
             EscapeEngineScript start = game.Do(e => e.currentLevel.scriptManager.scriptList.First(s => s.scriptStartCondition == EscapeEngineScript.scriptStartType.Immediate));
@@ -264,7 +264,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job9_ARobotTurnsToTheHeroFiresAndDiesFromHisShots()
+        public void ARobotTurnsToTheHeroFiresAndDiesFromHisShots()
         {
             game.Play(Level2);
             BasicActor robot = Spawn("spawn enemy>Byron", new Vector3(0, 0, 600));
@@ -282,7 +282,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job10_StartPausesAResumesBLeaves()
+        public void StartPausesAResumesBLeaves()
         {
             game.Play(Level4);
             game.Pad("hold start");
@@ -302,7 +302,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job11_DeathShowsTheDeathScreenAndAPlaysTheLevelAgain()
+        public void DeathShowsTheDeathScreenAndAPlaysTheLevelAgain()
         {
             game.Play(Level4);
             BasicActor dead = game.Do(e => e.playerActor);
@@ -326,7 +326,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job13_UnlockLevelIsSavedAndReadBackByANewSaveDevice()
+        public void UnlockLevelIsSavedAndReadBackByANewSaveDevice()
         {
             game.Play(Level2);
             Run(Script("unlock level>4"));

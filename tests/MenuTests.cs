@@ -35,7 +35,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job1_StartOpensThePressStartScreenWithTheMenuSong()
+        public void StartOpensThePressStartScreenWithTheMenuSong()
         {
             Assert.False(game.IdentifiedAtStart);
             Assert.Equal(1280, game.Do(e => e.GraphicsDevice.PresentationParameters.BackBufferWidth));
@@ -45,7 +45,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job2_StartOnThePadIdentifiesItAndReadsAFreshUnlockRecord()
+        public void StartOnThePadIdentifiesItAndReadsAFreshUnlockRecord()
         {
             game.Identify();
             Assert.Equal(PlayerIndex.One, game.Do(e => e.mainMenu.identifyControler.controllingPlayer));
@@ -57,7 +57,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job3_MainMenuMovesTheHighlightAndAActivatesIt()
+        public void MainMenuMovesTheHighlightAndAActivatesIt()
         {
             game.Identify();
             SetMode(MainMenu.menuModeEnum.MainMenuNavigation);
@@ -87,7 +87,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job4_BLeavesTheAboutScreen()
+        public void BLeavesTheAboutScreen()
         {
             game.Identify();
             SetMode(MainMenu.menuModeEnum.About);
@@ -98,7 +98,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job5_LevelSelectLoadsAnUnlockedCellAndOnlyClicksOnALockedOne()
+        public void LevelSelectLoadsAnUnlockedCellAndOnlyClicksOnALockedOne()
         {
             game.Identify();
             SetMode(MainMenu.menuModeEnum.LevelSelectionMode);
@@ -160,7 +160,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job6_LoadingScreenTakesAOnlyOnceTheLevelIsLoaded()
+        public void LoadingScreenTakesAOnlyOnceTheLevelIsLoaded()
         {
             game.Identify();
             SetMode(MainMenu.menuModeEnum.Loading);
@@ -176,7 +176,7 @@ namespace FenriTro.Tests
         }
 
         [Fact]
-        public void Job12_YOpensTheMarketplaceStandInWhichSellsNothing()
+        public void YOpensTheMarketplaceStandInWhichSellsNothing()
         {
             game.Identify();
             SetMode(MainMenu.menuModeEnum.About);
