@@ -919,12 +919,12 @@ namespace FenriTro
 
 
             spriteBatch.Begin();
-            spriteBatch.Draw(texHealthbar, new Vector2(0f, 0), new Rectangle(0, 0, 200, 32), Color.White, MathHelper.ToRadians(90), new Vector2(0, 32), (float)1, SpriteEffects.None, 1);
-            spriteBatch.Draw(texHealthbar, new Vector2(0f, 0), new Rectangle(0, 32, 480, 32), Color.White, MathHelper.ToRadians(90), new Vector2(0, 32), (float)1, SpriteEffects.None, 1);
-            spriteBatch.Draw(texHealthbag, new Vector2(672f, 240), new Rectangle(0, 0, 256, 256), Color.White, MathHelper.ToRadians(0), new Vector2(128, 128), (float)1, SpriteEffects.None, 1);
+            spriteBatch.Draw(texHealthbar, new Vector2(0f, 0), new Rectangle(0, 0, 200, 32), Color.White, MathHelper.ToRadians(90), new Vector2(0, 32), 1f, SpriteEffects.None, 1);
+            spriteBatch.Draw(texHealthbar, new Vector2(0f, 0), new Rectangle(0, 32, 480, 32), Color.White, MathHelper.ToRadians(90), new Vector2(0, 32), 1f, SpriteEffects.None, 1);
+            spriteBatch.Draw(texHealthbag, new Vector2(672f, 240), new Rectangle(0, 0, 256, 256), Color.White, MathHelper.ToRadians(0), new Vector2(128, 128), 1f, SpriteEffects.None, 1);
 
-            spriteBatch.Draw(texTombstone, new Vector2(32f, 448), new Rectangle(0, 0, 64, 64), Color.White, MathHelper.ToRadians(0), new Vector2(32, 32), (float)1, SpriteEffects.None, 1);
-            spriteBatch.Draw(texKite, new Vector2(32f, 32), new Rectangle(0, 0, 64, 64), Color.White, MathHelper.ToRadians(0f), new Vector2(32, 32), (float)1, SpriteEffects.None, 1);
+            spriteBatch.Draw(texTombstone, new Vector2(32f, 448), new Rectangle(0, 0, 64, 64), Color.White, MathHelper.ToRadians(0), new Vector2(32, 32), 1f, SpriteEffects.None, 1);
+            spriteBatch.Draw(texKite, new Vector2(32f, 32), new Rectangle(0, 0, 64, 64), Color.White, MathHelper.ToRadians(0f), new Vector2(32, 32), 1f, SpriteEffects.None, 1);
 
             spriteBatch.End();
         }

@@ -101,8 +101,6 @@ namespace FenriTro.Actors
                 tmpDirection.Z = (float)-Math.Cos(-Direction) * attackRange;
                 tmpDirection.Y = 0;
 
-                Ray theRay = new Ray(Position, tmpDirection);
-
                 Bullet tmpBullet = new Bullet(escapeEngine, tmpDirection, getActorsRightArmPosition());
                 tmpBullet.actorSource = this;
                 tmpBullet.energyDrain = myActorType.Stats.attackStrength;
@@ -139,8 +137,6 @@ namespace FenriTro.Actors
                 tmpDirection.X = (float)Math.Sin(-Direction) * attackRange;
                 tmpDirection.Z = (float)-Math.Cos(-Direction) * attackRange;
                 tmpDirection.Y = 0;
-
-                Ray theRay = new Ray(Position, tmpDirection);
 
                 Bullet tmpBullet = new Bullet(escapeEngine, tmpDirection, getActorsLeftArmPosition());
                 tmpBullet.actorSource = this;
@@ -508,8 +504,7 @@ namespace FenriTro.Actors
             }
             else
             {
-                float angle = (float)Math.Atan2(d.Z, d.X);
-                return angle;
+                return (float)Math.Atan2(d.Z, d.X);
             }
         }
 

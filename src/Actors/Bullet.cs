@@ -43,7 +43,7 @@ namespace FenriTro.Actors
         public EscapeParticleSystem myParticleSystem;
         // smoke trail particles
         public int trail_ParticleRate = 10;
-        double trail_LastNewParticle = new double();
+        double trail_LastNewParticle;
 
         public Bullet(EscapeEngine escapeEngine, Vector3 velocity, Vector3 position)
         {

@@ -94,12 +94,6 @@ namespace FenriTro.Actors
         public void pSystem_AddTeleport(Vector3 position)
         {
             EscapeParticleSystem pSys = new EscapeParticleSystem(escapeEngine, position);
-            Random seededRnd;
-
-            if (escapeEngine.gameTime != null)
-            {
-                seededRnd = new Random((int)escapeEngine.gameTime.TotalGameTime.TotalMilliseconds);
-            }
             EscapeParticleSystem.Particle p;
             for (int i = 0; i < 10; i++)
             {

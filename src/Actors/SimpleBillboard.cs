@@ -101,8 +101,6 @@ namespace FenriTro.Actors
             escapeEngine.GraphicsDevice.DepthStencilState = DepthStencilState.DepthRead;
             escapeEngine.GraphicsDevice.BlendState = BlendState.Additive;
 
-            Random rnd = new Random();
-
             // Transform is applied first, in the quad's own space. A Z rotation spins the sprite
             // within its face and a scale resizes it before CreateBillboard turns it toward the
             // camera and moves it to position.

@@ -33,11 +33,9 @@ namespace FenriTro.Map
             this.myMesh = myMesh;
             this.world = world;
 
-            string myString = myMesh.Name;
             // Drops the first five characters of the mesh name; names shorter than five characters
             // throw.
-            myString = myString.Substring(5);
-            name = myString;
+            name = myMesh.Name.Substring(5);
         }
         /// <summary>
         /// playTime, startTime, onTime and offTime must share one unit. Before startTime the cycle

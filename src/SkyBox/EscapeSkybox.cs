@@ -34,7 +34,7 @@ namespace FenriTro.SkyBox
             view = Matrix.CreateLookAt(new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0));
             projection = Matrix.CreatePerspectiveFieldOfView(
                 (float)Math.PI/4,
-                (float)escapeEngine.GraphicsDevice.Viewport.AspectRatio,
+                escapeEngine.GraphicsDevice.Viewport.AspectRatio,
                 1.0f, 6000.0f);
 
             world = Matrix.CreateScale(1.0f);

@@ -25,11 +25,10 @@ namespace FenriTro.Viewer
 
             // Full-screen quad geometry data.
             
-            CustomVertex1[] vertices = new CustomVertex1[3];
              // Corners run from -1 to 1 in x and y with z at 0. The texture v coordinate is
              // flipped against y, so the clip-space top (y = 1) samples texture row 0 and the
              // image appears upright.
-             vertices  = new CustomVertex1[]
+             CustomVertex1[] vertices = new CustomVertex1[]
         {
                 new CustomVertex1(new Vector3(-1, -1,0), new Vector2(0, 1)),
                 new CustomVertex1(new Vector3(-1, 1,0),new Vector2(0, 0)),
