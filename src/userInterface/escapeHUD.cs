@@ -133,7 +133,7 @@ namespace FenriTro.userInterface
             int nHealth = 6 * (100-currentPlayer.Health);
 
             // draws the health bar.
-            spriteBatch.Draw(tex2D_Healthbar, new Rectangle(41,36+(6*(100-currentPlayer.Health)), 33, 646-(6*(100-currentPlayer.Health))), new Rectangle(0, 0+nHealth, 33, 646-nHealth), healthBarColor);
+            spriteBatch.Draw(tex2D_Healthbar, new Rectangle(41,36+nHealth, 33, 646-nHealth), new Rectangle(0, 0+nHealth, 33, 646-nHealth), healthBarColor);
             
         }
     }
