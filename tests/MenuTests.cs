@@ -49,7 +49,7 @@ namespace FenriTro.Tests
         {
             game.Identify();
             Assert.Equal(PlayerIndex.One, game.Do(e => e.mainMenu.identifyControler.controllingPlayer));
-            Assert.True(game.Do(e => e.mainMenu.levelSelectScreen.saveTest.saveDevice.IsReady));
+            Assert.True(game.Do(e => e.mainMenu.levelSelectScreen.saveUnlockData.saveDevice.IsReady));
             Assert.Single(Directory.GetFiles(Path.Combine(game.SaveFolder, "SaveDevice"), "*", SearchOption.AllDirectories));
             bool[] unlocked = game.Do(e => e.mainMenu.levelSelectScreen.levelsLockedArray.ToArray());
             Assert.True(unlocked[0]);

@@ -40,7 +40,7 @@ namespace FenriTro.Menu
         /// <summary>
         /// Drawn full screen at 1280 by 720.
         /// </summary>
-        public Texture2D texPauseScreen;
+        public Texture2D texDeathScreen;
         public bool bLoadingComplete = false;
         private float textAlpha;
         private float textAlphaDelta;
@@ -50,7 +50,7 @@ namespace FenriTro.Menu
             this.mainMenu = mainMenu;
             this.spriteFont = mainMenu.menuFontTitle;
             this.spriteBatch = mainMenu.spriteBatch;
-            texPauseScreen = mainMenu.escapeEngine.Content.Load<Texture2D>("Menu/Death Screen/death screen 1");
+            texDeathScreen = mainMenu.escapeEngine.Content.Load<Texture2D>("Menu/Death Screen/death screen 1");
         }
 
         public void Update()
@@ -142,7 +142,7 @@ namespace FenriTro.Menu
             textAlpha += textAlphaDelta;
 
 
-            spriteBatch.Draw(texPauseScreen, new Rectangle(0, 0, 1280, 720), Color.White);
+            spriteBatch.Draw(texDeathScreen, new Rectangle(0, 0, 1280, 720), Color.White);
             spriteBatch.DrawString(spriteFont, "You're Dead!", new Vector2(350, 200), textColor);
             spriteBatch.DrawString(spriteFont, "Press A to Respawn", new Vector2(100,550), textColor);
             spriteBatch.DrawString(spriteFont, "Press B to Exit Game", new Vector2(100,600), textColor);

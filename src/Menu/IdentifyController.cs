@@ -62,7 +62,7 @@ namespace FenriTro.Menu
                     // held or which pad presses it.
                     if (!askedForStorageDevice)
                     {
-                        mainMenu.levelSelectScreen.saveTest.Setup(mainMenu.escapeEngine);
+                        mainMenu.levelSelectScreen.saveUnlockData.Setup(mainMenu.escapeEngine);
                         askedForStorageDevice = true;
                     }
 
@@ -76,7 +76,7 @@ namespace FenriTro.Menu
                 // Runs every frame after the prompt, so once the device is ready the unlock list
                 // is rebuilt and the sound plays again each frame until the caller stops calling
                 // Update.
-                if (mainMenu.levelSelectScreen.saveTest.saveDevice.IsReady)
+                if (mainMenu.levelSelectScreen.saveUnlockData.saveDevice.IsReady)
                 {
                     mainMenu.levelSelectScreen.UpdateUnlockList();
                     controlerIdentified = true;

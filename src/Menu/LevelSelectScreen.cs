@@ -35,7 +35,7 @@ namespace FenriTro.Menu
 		Texture2D tex_LevelLocked;
 		Texture2D tex_Background;
 
-		public FenriTro.Save.SaveUnlockData saveTest = new FenriTro.Save.SaveUnlockData();
+		public FenriTro.Save.SaveUnlockData saveUnlockData = new FenriTro.Save.SaveUnlockData();
 		public FenriTro.Save.SaveGameData saveGameData;
 
 		/// <summary>
@@ -96,7 +96,7 @@ namespace FenriTro.Menu
 			// reused afterwards; setting it back to null forces a fresh read.
 			if (saveGameData == null)
 			{
-				saveGameData = saveTest.ReadGameData(mainMenu.escapeEngine.mainMenu.identifyControler.controllingPlayer);
+				saveGameData = saveUnlockData.ReadGameData(mainMenu.escapeEngine.mainMenu.identifyControler.controllingPlayer);
 
 				for (int i = 0; i < 9; i++)
 				{
@@ -117,7 +117,7 @@ namespace FenriTro.Menu
 			}
 
 
-			saveTest.SaveGameData(saveGameData, mainMenu.escapeEngine.mainMenu.identifyControler.controllingPlayer);
+			saveUnlockData.SaveGameData(saveGameData, mainMenu.escapeEngine.mainMenu.identifyControler.controllingPlayer);
 		}
 
 		private void checkButtonX()
