@@ -59,7 +59,7 @@ namespace FenriTro.Actors
 		        case mindModeEnum.Fleeing:
                     fleeTarget();
                     break;
-                // Nothing in the shown code sets Dead or Fleeing, so these run only if another
+                // Nothing in the game sets Dead or Fleeing, so these run only if another
                 // caller sets them.
                 case mindModeEnum.Dead:
                     break;
